@@ -107,9 +107,7 @@ namespace Ms3dmm.MetroInstaller
                 {
                     var subkeyName = parts[parts.Length - 1];
                     parts = parts.Take(parts.Length - 1).ToArray();
-                    // Aggregate throws on an empty sequence, so a path with only hive and one key
-                    // fails here.
-                    var newPath = parts.Aggregate((a, b) => a + "\\" + b);
+                    var newPath = string.Join("\\", parts);
                     // A missing parent key or subkey is ignored rather than raising.
                     baseKey.OpenSubKey(newPath, true)?.DeleteSubKeyTree(subkeyName, false);
                 }
@@ -181,6 +179,20 @@ namespace Ms3dmm.MetroInstaller
                       .Where(x => x % 2 == 0)
                       .Select(x => Convert.ToByte(hex.Substring(x, 2), 16))
                       .ToArray();
+        }
+
+        public static void CopyDirectory(string source_dir, string target_dir)
+        {
+            Directory.CreateDirectory(target_dir);
+            foreach (string file in Directory.GetFiles(source_dir))
+            {
+                File.Copy(file, Path.Combine(target_dir, Path.GetFileName(file)), true);
+            }
+
+            foreach (string dir in Directory.GetDirectories(source_dir))
+            {
+                CopyDirectory(dir, Path.Combine(target_dir, Path.GetFileName(dir)));
+            }
         }
 
         /// <summary>
