@@ -76,19 +76,22 @@ namespace Ms3dmm.MetroInstaller.Install
 
         private async void Run(Func<Task> work)
         {
-            App.IsCurrentBusy = true;
-            InstallCommand.RaiseCanExecuteChanged();
-            UninstallCommand.RaiseCanExecuteChanged();
+            SetBusy(true);
             try
             {
                 await work().ConfigureAwait(true);
             }
             finally
             {
-                App.IsCurrentBusy = false;
-                InstallCommand.RaiseCanExecuteChanged();
-                UninstallCommand.RaiseCanExecuteChanged();
+                SetBusy(false);
             }
+        }
+
+        private void SetBusy(bool busy)
+        {
+            App.IsCurrentBusy = busy;
+            InstallCommand.RaiseCanExecuteChanged();
+            UninstallCommand.RaiseCanExecuteChanged();
         }
 
         private async Task InstallChecked()

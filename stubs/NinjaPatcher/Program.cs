@@ -19,14 +19,15 @@ namespace NinjaPatcher
                     Console.Error.WriteLine("The input folder or the xPatch is missing.");
                     return 1;
                 }
+                string OutPath(string inPath) => Path.Combine(outDir, inPath.Substring(inDir.Length).TrimStart(Path.DirectorySeparatorChar));
+                Directory.CreateDirectory(outDir);
                 foreach (var dir in Directory.GetDirectories(inDir, "*", SearchOption.AllDirectories))
                 {
-                    Directory.CreateDirectory(Path.Combine(outDir, dir.Substring(inDir.Length).TrimStart(Path.DirectorySeparatorChar)));
+                    Directory.CreateDirectory(OutPath(dir));
                 }
-                Directory.CreateDirectory(outDir);
                 foreach (var file in Directory.GetFiles(inDir, "*", SearchOption.AllDirectories))
                 {
-                    File.Copy(file, Path.Combine(outDir, file.Substring(inDir.Length).TrimStart(Path.DirectorySeparatorChar)), true);
+                    File.Copy(file, OutPath(file), true);
                 }
                 using (var archive = ZipFile.OpenRead(xPatch))
                 {
