@@ -77,13 +77,18 @@ namespace Ms3dmm.MetroInstaller
         public static void AddToRegistry(string path, params RegistrySetter[] setters)
         {
             var root = path.Split('\\')[0];
-            RegistryKey key = GetBaseKey(root);
-            foreach (var setter in setters)
+            using (RegistryKey key = GetBaseKey(root))
             {
-                // Strips the hive name and its backslash, e.g. "HKEY_CURRENT_USER\A\B" becomes
-                // "A\B"; CreateSubKey opens it if it already exists.
-                var rKey = path.Remove(0, root.Length + 1);
-                key.CreateSubKey(rKey).SetValue(setter.Name, setter.Value, setter.ValueKind);
+                foreach (var setter in setters)
+                {
+                    // Strips the hive name and its backslash, e.g. "HKEY_CURRENT_USER\A\B" becomes
+                    // "A\B"; CreateSubKey opens it if it already exists.
+                    var rKey = path.Remove(0, root.Length + 1);
+                    using (var subKey = key.CreateSubKey(rKey))
+                    {
+                        subKey.SetValue(setter.Name, setter.Value, setter.ValueKind);
+                    }
+                }
             }
         }
 
@@ -103,23 +108,35 @@ namespace Ms3dmm.MetroInstaller
                 {
                     throw new ArgumentNullException($"The hKEY argument could not be found: {rootKeyName}");
                 }
-                if (names.Length == 0)
+                try
                 {
-                    var subkeyName = parts[parts.Length - 1];
-                    parts = parts.Take(parts.Length - 1).ToArray();
-                    var newPath = string.Join("\\", parts);
-                    // A missing parent key or subkey is ignored rather than raising.
-                    baseKey.OpenSubKey(newPath, true)?.DeleteSubKeyTree(subkeyName, false);
-                }
-                else
-                {
-                    var newPath = parts.Aggregate((a, b) => a + "\\" + b);
-                    foreach (var name in names)
+                    if (names.Length == 0)
                     {
-                        baseKey.OpenSubKey(newPath, true)?.DeleteValue(name,false);
+                        var subkeyName = parts[parts.Length - 1];
+                        parts = parts.Take(parts.Length - 1).ToArray();
+                        var newPath = string.Join("\\", parts);
+                        // A missing parent key or subkey is ignored rather than raising.
+                        using (var parentKey = baseKey.OpenSubKey(newPath, true))
+                        {
+                            parentKey?.DeleteSubKeyTree(subkeyName, false);
+                        }
+                    }
+                    else
+                    {
+                        var newPath = parts.Aggregate((a, b) => a + "\\" + b);
+                        using (var key = baseKey.OpenSubKey(newPath, true))
+                        {
+                            foreach (var name in names)
+                            {
+                                key?.DeleteValue(name,false);
+                            }
+                        }
                     }
                 }
-                baseKey.Close();
+                finally
+                {
+                    baseKey.Close();
+                }
             }
         }
 

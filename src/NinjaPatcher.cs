@@ -45,7 +45,10 @@ namespace Ms3dmm.MetroInstaller
                         return (process.ExitCode == 0 ? 1 : 0) != 0;
                     }
                     else
+                    {
+                        process.Kill();
                         process.Close();
+                    }
                 }
                 return false;
             }
