@@ -42,7 +42,7 @@ namespace Ms3dmm.MetroInstaller
                     process.WaitForExit(5000);
                     if (process.HasExited)
                     {
-                        return (process.ExitCode == 0 ? 1 : 0) != 0;
+                        return process.ExitCode == 0;
                     }
                     else
                     {
