@@ -83,8 +83,7 @@ namespace Ms3dmm.MetroInstaller
         {
             if (targetCanExecuteMethod != null)
             {
-                T tParam = (T)parameter;
-                return targetCanExecuteMethod(tParam);
+                return targetCanExecuteMethod((T)parameter);
             }
             if (targetExecuteMethod != null)
             {
