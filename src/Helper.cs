@@ -83,8 +83,8 @@ namespace Ms3dmm.MetroInstaller
                 {
                     // Strips the hive name and its backslash, e.g. "HKEY_CURRENT_USER\A\B" becomes
                     // "A\B"; CreateSubKey opens it if it already exists.
-                    var rKey = path.Remove(0, root.Length + 1);
-                    using (var subKey = key.CreateSubKey(rKey))
+                    var subKeyPath = path.Remove(0, root.Length + 1);
+                    using (var subKey = key.CreateSubKey(subKeyPath))
                     {
                         subKey.SetValue(setter.Name, setter.Value, setter.ValueKind);
                     }
